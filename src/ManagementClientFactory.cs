@@ -2,7 +2,7 @@ using System;
 using System.Configuration;
 using System.Net;
 using Autodesk.Bcg.Http;
-using Microsoft.Practices.Unity;
+using Unity;
 using Microsoft.Practices.Unity.Configuration;
 
 namespace Autodesk.RevitServer.Management.Client

@@ -1,0 +1,24 @@
+using System.Collections.Generic;
+using Autodesk.RevitServer.Management.Client;
+using Autodesk.RevitServer.Management.Client.ObjectModel;
+using Xunit;
+
+namespace ManagementClient.Tests
+{
+    public class RequestAddressTests
+    {
+        [Fact]
+        public void ProjectListAddressComesFromTheAppSettingsAndCarriesTheVersionFilter()
+        {
+            var request = new GetAllProjectsRequest
+            {
+                ProjectVersions = new HashSet<ProjectVersion> { ProjectVersion.V1, ProjectVersion.V3 }
+            };
+
+            var uri = request.UnsignedUri;
+
+            Assert.Equal("http://localhost:18731/api/projects", uri.GetLeftPart(System.UriPartial.Path));
+            Assert.Equal("?filter[version]=V1,V3", System.Uri.UnescapeDataString(uri.Query));
+        }
+    }
+}

@@ -20,5 +20,18 @@ namespace ManagementClient.Tests
             Assert.Equal("http://localhost:18731/api/projects", uri.GetLeftPart(System.UriPartial.Path));
             Assert.Equal("?filter[version]=V1,V3", System.Uri.UnescapeDataString(uri.Query));
         }
+
+        [Fact]
+        public void ModelRequestAddressesOneModelOrTheListWithDeletedModelsOnlyWhenAsked()
+        {
+            var request = new ModelRequest { Project = new Project { Id = JobTests.Depot } };
+            var models = "/api/projects/" + JobTests.Depot + "/models";
+
+            Assert.Equal(models, request.UnsignedUri.PathAndQuery);
+            request.IncludeDeletedModels = true;
+            Assert.Equal(models + "?deletedModels=true", request.UnsignedUri.PathAndQuery);
+            request.Model.Id = JobTests.Frame;
+            Assert.Equal(models + "/" + JobTests.Frame, request.UnsignedUri.PathAndQuery);
+        }
     }
 }

@@ -8,47 +8,25 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
+using Autodesk.RevitServer.Management.Client.ObjectModel;
 using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
 
 namespace ManagementService
 {
-    public enum ProjectVersion { Undefined, V1, V2, V3, V4, V5, V6 }
-
-    public class Project
+    /// <summary>
+    /// A project as the service keeps it: the client's shape with its models beside it.
+    /// </summary>
+    public class StoredProject : Project
     {
-        public Guid Id { get; set; }
-        public ProjectVersion Version { get; set; }
-        public string Name { get; set; }
-        public JToken ExternalServices { get; set; }
         public List<Model> Models { get; set; } = new List<Model>();
 
         // Models are read from DATA.json but answered only under projects/{id}/models.
         public bool ShouldSerializeModels() { return false; }
     }
 
-    public class Model
-    {
-        public Guid Id { get; set; }
-        public string Name { get; set; }
-        public string LineageURN { get; set; }
-        public string LogicalPath { get; set; }
-        public string LastUserEdited { get; set; }
-        public DateTime LastTimeModified { get; set; }
-        public string[] Users { get; set; }
-        public DateTime? DeletedTime { get; set; }
-        public string DeletedBy { get; set; }
-    }
-
-    public class User
-    {
-        public string Id { get; set; }
-        public bool IsAuthorized { get; set; }
-    }
-
     public class Data
     {
-        public List<Project> Projects { get; set; } = new List<Project>();
+        public List<StoredProject> Projects { get; set; } = new List<StoredProject>();
         public List<User> Users { get; set; } = new List<User>();
     }
 
@@ -117,7 +95,7 @@ namespace ManagementService
             }
             if (path.Length <= 3 && method == "POST")
             {
-                var posted = ReadBody<Project>(request);
+                var posted = ReadBody<StoredProject>(request);
                 if (posted.Id == Guid.Empty) posted.Id = Guid.NewGuid();
                 posted.Models = new List<Model>();
                 _data.Projects.RemoveAll(x => x.Id == posted.Id);
@@ -131,7 +109,7 @@ namespace ManagementService
             if (path.Length == 3 && method == "GET") return project;
             if (path.Length == 3 && method == "PUT")
             {
-                var changed = ReadBody<Project>(request);
+                var changed = ReadBody<StoredProject>(request);
                 project.Name = changed.Name;
                 project.Version = changed.Version;
                 project.ExternalServices = changed.ExternalServices;

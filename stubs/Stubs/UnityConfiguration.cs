@@ -16,7 +16,6 @@ namespace Microsoft.Practices.Unity.Configuration
         }
     }
 
-    [ConfigurationCollection(typeof(RegisterElement), AddItemName = "register")]
     public class RegisterElementCollection : ConfigurationElementCollection
     {
         public RegisterElementCollection()

@@ -90,7 +90,7 @@ namespace ManagementService
             {
                 var filter = request.QueryString["filter[version]"];
                 if (string.IsNullOrEmpty(filter)) return _data.Projects;
-                var versions = filter.Split(',').Select(x => (ProjectVersion)Enum.Parse(typeof(ProjectVersion), x));
+                var versions = filter.Split(',').Select(x => (ProjectVersion)Enum.Parse(typeof(ProjectVersion), x)).ToList();
                 return _data.Projects.Where(x => versions.Contains(x.Version));
             }
             if (path.Length <= 3 && method == "POST")

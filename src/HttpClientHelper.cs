@@ -97,7 +97,11 @@ namespace Autodesk.RevitServer.Management.Client
             // The key is name and version joined, e.g. "Tool" and "1.2" give "Tool1.2". GetOrAdd
             // keeps the first value, so repeating a pair changes nothing.
             productInfoMap.GetOrAdd( name + version, new ProductInfoHeaderValue( name, version ) );
-            UpdateProductInfoHeaders();
+            // One caller at a time checks and adds, so two calls at once cannot add a product twice.
+            lock ( productInfoMap )
+            {
+                UpdateProductInfoHeaders();
+            }
         }
     }
 }

@@ -25,14 +25,15 @@ namespace Autodesk.RevitServer.Management.Client
         }
 
         /// <summary>
-        /// Needs a named project, but Id is not checked. The Project itself becomes the POST body.
+        /// Needs a named project with a defined version, but Id is not checked. The Project itself
+        /// becomes the POST body.
         /// </summary>
         public async Task<Project> Add( IRequest request, CancellationToken cancellationToken = default( CancellationToken ) )
         {
             Guard.IsNull( request, "request" );
             Guard.IsNull( request.Project, "request.Project" );
             Guard.IsNull( request.Project.Name, "request.Project.Name" );
-            Guard.IsNull( request.Project.Version, "request.Project.Version" );
+            Guard.IsVersionUndefined( request.Project.Version, "request.Project.Version" );
 
             var result = await CreateHttpPostTask( request, request.Project, cancellationToken ).ConfigureAwait( false );
             return result;

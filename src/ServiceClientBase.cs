@@ -177,7 +177,8 @@ namespace Autodesk.RevitServer.Management.Client
             catch (HttpRequestException)
             {
                 // A non-success status becomes a library exception carrying only the status code;
-                // the response body is not included.
+                // the response body is not included, and the response is released.
+                response.Dispose();
                 throw Exceptions.HttpRequestStatus(response.StatusCode);
             }
             catch (OperationCanceledException)

@@ -28,7 +28,7 @@ namespace Autodesk.RevitServer.Management.Client
 
             // Remove clears the mark and returns whether it was there. Only the first list after a
             // change passes true; later lists pass false.
-            return await CreateHttpGetTask<IEnumerable<Model>>( (IRequest)request, cancellationToken,
+            return await CreateHttpGetTask<IEnumerable<Model>>( request, cancellationToken,
                 _dirtyProjects.Remove( request.Project.Id ) ).ConfigureAwait( false );
         }
 
@@ -42,7 +42,7 @@ namespace Autodesk.RevitServer.Management.Client
 
             // Looks only at the model mark. A read of the project's list is driven separately by
             // _dirtyProjects.
-            return await CreateHttpGetTask<Model>( (IRequest)request, cancellationToken,
+            return await CreateHttpGetTask<Model>( request, cancellationToken,
                 _dirtyModels.Remove( request.Model.Id ) ).ConfigureAwait( false );
         }
 

@@ -102,12 +102,12 @@ namespace Autodesk.RevitServer.Management.Client
 
             usb.PathComponents.Add(UriNames.ProjectsPath);
 
-            var versionNumbers = versions.Select(x => x.ToString());
+            var versionNames = versions.Select(x => x.ToString());
             // Add throws if the same key is already present; the builder is new here, so this
             // cannot happen.
-            if (versionNumbers.Any())
+            if (versionNames.Any())
             {
-                string projectFilter = string.Join(",", versionNumbers);
+                string projectFilter = string.Join(",", versionNames);
                 usb.QueryComponents.Add("filter[version]", projectFilter);
             }            
 

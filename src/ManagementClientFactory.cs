@@ -107,9 +107,7 @@ namespace Autodesk.RevitServer.Management.Client
 
             // Unity's default lifetime gives a new instance per call unless the loaded config
             // registers another lifetime.
-            var client = _container.Resolve<IProjectClient>();
-            
-            return client;
+            return _container.Resolve<IProjectClient>();
         }
 
         /// <summary>
@@ -119,8 +117,7 @@ namespace Autodesk.RevitServer.Management.Client
         public IModelClient CreateModelClient()
         {
             CheckConfiguration();
-            var client = _container.Resolve<IModelClient>();
-            return client;
+            return _container.Resolve<IModelClient>();
         }
 
         /// <summary>
@@ -130,8 +127,7 @@ namespace Autodesk.RevitServer.Management.Client
         public IUserClient CreateUserClient()
         {
             CheckConfiguration();
-            var client = _container.Resolve<IUserClient>();
-            return client;
+            return _container.Resolve<IUserClient>();
         }
 
         /// <summary>

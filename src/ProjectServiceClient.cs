@@ -19,9 +19,7 @@ namespace Autodesk.RevitServer.Management.Client
             // builder unchanged.
             Guard.IsNull( request, "request" );
 
-            var result =
-                await CreateHttpGetTask<IEnumerable<Project>>( request, cancellationToken ).ConfigureAwait( false );
-            return result;
+            return await CreateHttpGetTask<IEnumerable<Project>>( request, cancellationToken ).ConfigureAwait( false );
         }
 
         /// <summary>
@@ -35,8 +33,7 @@ namespace Autodesk.RevitServer.Management.Client
             Guard.IsNull( request.Project.Name, "request.Project.Name" );
             Guard.IsVersionUndefined( request.Project.Version, "request.Project.Version" );
 
-            var result = await CreateHttpPostTask( request, request.Project, cancellationToken ).ConfigureAwait( false );
-            return result;
+            return await CreateHttpPostTask( request, request.Project, cancellationToken ).ConfigureAwait( false );
         }
 
         public async Task<Project> Get( IRequest request, CancellationToken cancellationToken = default( CancellationToken ) )
@@ -45,8 +42,7 @@ namespace Autodesk.RevitServer.Management.Client
             Guard.IsNull( request.Project, "request.Project" );
             Guard.IsEmptyGuid( request.Project.Id, "request.Project.Id" );
 
-            var result = await CreateHttpGetTask<Project>( request, cancellationToken ).ConfigureAwait( false );
-            return result;
+            return await CreateHttpGetTask<Project>( request, cancellationToken ).ConfigureAwait( false );
         }
 
         /// <summary>
@@ -59,8 +55,7 @@ namespace Autodesk.RevitServer.Management.Client
             Guard.IsEmptyGuid( request.Project.Id, "request.Project.Id" );
             Guard.IsVersionUndefined( request.Project.Version, "request.Project.Version" );
 
-            var result = await CreateHttpPutTask( request, request.Project, cancellationToken ).ConfigureAwait( false );
-            return result;
+            return await CreateHttpPutTask( request, request.Project, cancellationToken ).ConfigureAwait( false );
         }
     }
 }
